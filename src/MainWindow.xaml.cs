@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Cedole;
+
+/// <summary>
+/// Logica di interazione per MainWindow.xaml
+/// </summary>
+public partial class MainWindow : System.Windows.Window
+{
+    
+    public MainWindow()
+    {
+        InitializeComponent();
+        // Each window gets its own view model, which loads the history immediately.
+        DataContext = new MainViewModel(); // quello che collega tutto 
+    }
+}
