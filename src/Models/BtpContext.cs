@@ -20,12 +20,16 @@ public partial class BtpContext : DbContext
     public virtual DbSet<StoricoCalcoli> StoricoCalcolis { get; set; }
 
     /// <summary>
-    /// Runs only when the options-taking constructor was not given a configured provider. Otherwise
-    /// the parameterless constructor relies on this hard-coded connection.
+    /// Configures a provider only when the options-taking constructor was not given one. Then the
+    /// connection comes from the BTP_CONNECTION environment variable, or, when it is unset, from
+    /// this hard-coded one.
     /// </summary>
     protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
+    {
+        if (!optionsBuilder.IsConfigured)
 #warning To protect potentially sensitive information in your connection string, you should move it out of source code. You can avoid scaffolding the connection string by using the Name= syntax to read it from configuration - see https://go.microsoft.com/fwlink/?linkid=2131148. For more guidance on storing connection strings, see https://go.microsoft.com/fwlink/?LinkId=723263.
-        => optionsBuilder.UseNpgsql("Host=203.0.113.10;Port=5432;Database=btp;Username=btp_user;Password=<PASSWORD>");
+            optionsBuilder.UseNpgsql(System.Environment.GetEnvironmentVariable("BTP_CONNECTION") ?? "Host=203.0.113.10;Port=5432;Database=btp;Username=btp_user;Password=<PASSWORD>");
+    }
 
     /// <summary>
     /// Table, key and column names here must match the existing PostgreSQL schema exactly. Property
