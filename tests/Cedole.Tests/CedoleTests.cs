@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Cedole;
 using Cedole.Models;
 using Microsoft.EntityFrameworkCore;
 using Npgsql;
@@ -17,10 +16,13 @@ public class CedoleTests
     private readonly string _connection = Environment.GetEnvironmentVariable("BTP_CONNECTION")
         ?? throw new InvalidOperationException("BTP_CONNECTION is not set: point it at the local PostgreSQL database btp (see README).");
 
-    private static void Svuota()
+    // Empties storico_calcoli and saves just these rows.
+    private static void ParteDa(params StoricoCalcoli[] righe)
     {
         using var db = new BtpContext();
         db.StoricoCalcolis.ExecuteDelete();
+        db.StoricoCalcolis.AddRange(righe);
+        db.SaveChanges();
     }
 
     // Maturity two years from today and a coupon day other than today's: always 4 coupons, 2.00 years.
@@ -38,15 +40,10 @@ public class CedoleTests
     [Fact]
     public void Start_LoadsHistoryNewestFirst_IncludingRowsWithNullColumns()
     {
-        Svuota();
-        using (var db = new BtpContext())
-        {
-            db.StoricoCalcolis.AddRange(
-                new StoricoCalcoli { DataCalcolo = new DateTime(2025, 1, 1), Scadenza = "vecchio" },
-                new StoricoCalcoli(),
-                new StoricoCalcoli { DataCalcolo = new DateTime(2026, 1, 1), Scadenza = "nuovo" });
-            db.SaveChanges();
-        }
+        ParteDa(
+            new StoricoCalcoli { DataCalcolo = new DateTime(2025, 1, 1), Scadenza = "vecchio" },
+            new StoricoCalcoli(),
+            new StoricoCalcoli { DataCalcolo = new DateTime(2026, 1, 1), Scadenza = "nuovo" });
 
         var vm = new MainViewModel();
 
@@ -58,7 +55,7 @@ public class CedoleTests
     [Fact]
     public void Calcola_ListsCouponsAndReturns_AndSavesOneRow()
     {
-        Svuota();
+        ParteDa();
         var vm = Compila(new MainViewModel());
         int giorno = int.Parse(vm.GiornoCedola);
 
@@ -90,12 +87,7 @@ public class CedoleTests
     [Fact]
     public void AggiornaStorico_ShowsNewCalculationFirst()
     {
-        Svuota();
-        using (var db = new BtpContext())
-        {
-            db.StoricoCalcolis.Add(new StoricoCalcoli { DataCalcolo = DateTime.Now.AddDays(-1), Scadenza = "ieri" });
-            db.SaveChanges();
-        }
+        ParteDa(new StoricoCalcoli { DataCalcolo = DateTime.Now.AddDays(-1), Scadenza = "ieri" });
         var vm = Compila(new MainViewModel());
         vm.CalcolaRendimentoCommand.Execute(null);
         Assert.Single(vm.Storico);
@@ -110,7 +102,7 @@ public class CedoleTests
     [Fact]
     public void Calcola_WithUnparsableMaturity_ChangesNothing()
     {
-        Svuota();
+        ParteDa();
         var vm = Compila(new MainViewModel());
         vm.ScadenzaInput = "non una data";
 
