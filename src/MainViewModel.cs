@@ -158,7 +158,7 @@ internal class MainViewModel : INotifyPropertyChanged
 
     /// <summary>
     /// Returns without effect if the maturity date does not parse. An unparsable rate or price
-    /// becomes 0, a day outside 1-31 becomes 15, and MesiCedolaInput must not be null.
+    /// becomes 0, a day outside 1-31 becomes 15, and a null MesiCedolaInput gives no coupons.
     /// </summary>
     private void CalcolaRendimento()
     {
@@ -184,7 +184,7 @@ internal class MainViewModel : INotifyPropertyChanged
             giornoCedola = 15;
 
         // Leggi i mesi disponibili per le cedole:
-        var mesiCedola = MesiCedolaInput
+        var mesiCedola = (MesiCedolaInput ?? "")
             .Split(new[] { '-' }, StringSplitOptions.RemoveEmptyEntries)
             .Select(m => int.TryParse(m, out int val) ? val : -1)
             .Where(m => m >= 1 && m <= 12)

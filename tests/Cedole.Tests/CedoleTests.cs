@@ -116,6 +116,22 @@ public class CedoleTests
     }
 
     [Fact]
+    public void Calcola_WithCouponMonthsLeftEmpty_ListsNoCouponsAndSavesTheRow()
+    {
+        ParteDa();
+        var vm = Compila(new MainViewModel());
+        vm.MesiCedolaInput = null;
+
+        vm.CalcolaRendimentoCommand.Execute(null);
+
+        Assert.Equal("0", vm.CountCedole);
+        Assert.Empty(vm.CedoleFuture);
+        Assert.Equal(200.0.ToString("C2", Italiano), vm.RendimentoTotale);
+        using var db = new BtpContext();
+        Assert.Equal("", Assert.Single(db.StoricoCalcolis.ToList()).Mesicedole);
+    }
+
+    [Fact]
     public void Ora_ShowsCurrentDateAndTime()
     {
         var vm = new MainViewModel();
