@@ -224,13 +224,13 @@ internal class MainViewModel : INotifyPropertyChanged
 
         // CEDOLA NETTA: Cedola Lorda * 0.875
 
-        double cedolaLorda1 = capitaleNominale * ((tassoLordo / 2.0));
+        double cedolaLorda = capitaleNominale * ((tassoLordo / 2.0));
         // Each coupon takes half the rate, however many months are listed, and 0.875 leaves it net
         // of 12.5% tax. Capitale 10000 at rate 0.04 gives 200 gross and 175 net.
-        double cedolaPagataTotaleNetta = (cedolaLorda1 * 0.875 );
+        double cedolaNetta = (cedolaLorda * 0.875 );
 
         // TOTALE CEDOLE PAGATE NETTO
-        double CedolaTotaleNTassen = (cedoleRimanenti.Count * cedolaPagataTotaleNetta);
+        double totaleCedoleNette = (cedoleRimanenti.Count * cedolaNetta);
 
         // CHECK DI SICUREZZA: Se il prezzo d'acquisto non è inserito, proietta solo le cedole
         double plusvalenzaNetta;
@@ -249,7 +249,7 @@ internal class MainViewModel : INotifyPropertyChanged
 
 
            
-        double guadagnoTotaleNetto = plusvalenzaNetta + CedolaTotaleNTassen;
+        double guadagnoTotaleNetto = plusvalenzaNetta + totaleCedoleNette;
         
         // AGGIORNA VISTA
         CedoleFuture.Clear();
@@ -262,8 +262,8 @@ internal class MainViewModel : INotifyPropertyChanged
 
         // CedolaNetta and CapitalGain are parsed back below by stripping the euro sign, so their
         // format must stay it-IT currency.
-        CedolaNetta = cedolaPagataTotaleNetta.ToString("C2", new CultureInfo("it-IT"));
-        TotaleCedoleNette = CedolaTotaleNTassen.ToString("C2", new CultureInfo("it-IT"));
+        CedolaNetta = cedolaNetta.ToString("C2", new CultureInfo("it-IT"));
+        TotaleCedoleNette = totaleCedoleNette.ToString("C2", new CultureInfo("it-IT"));
         CountCedole = cedoleRimanenti.Count.ToString("0");
         RendimentoTotale = guadagnoTotaleNetto.ToString("C2", new CultureInfo("it-IT"));
         // Dot decimal separator, unlike the other results.
@@ -278,7 +278,7 @@ internal class MainViewModel : INotifyPropertyChanged
         OnPropertyChanged(nameof(CapitalGain));
         
         // Database errors here are not caught, unlike in CaricaStorico.
-        using var db1 = new BtpContext();
+        using var db = new BtpContext();
         // The new row shows in Storico only after CaricaStorico runs again, for example through
         // AggiornaStoricoCommand.
         var calcolo = new StoricoCalcoli
@@ -295,8 +295,8 @@ internal class MainViewModel : INotifyPropertyChanged
             Mesicedole = string.Join(", ", mesiCedola)
         };
 
-        db1.StoricoCalcolis.Add(calcolo);
-        db1.SaveChanges();
+        db.StoricoCalcolis.Add(calcolo);
+        db.SaveChanges();
     }
 
    
