@@ -1,12 +1,11 @@
 using System.Windows;
-using System.Windows.Controls;
 
 namespace Cedole;
 
 /// <summary>
 /// Logica di interazione per MainWindow.xaml
 /// </summary>
-public partial class MainWindow : System.Windows.Window
+public partial class MainWindow : Window
 {
     
     public MainWindow()
