@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
-using System.Windows.Documents;
 using System.Windows.Input;
 
 namespace Cedole;
@@ -18,7 +17,7 @@ internal class MainViewModel : INotifyPropertyChanged
     private string? _tasso;
     private double _capitale;
     private string? _prezzoMercato;
-    private String? _rendimentoTotale;
+    private string? _rendimentoTotale;
 
 
 
@@ -84,7 +83,7 @@ internal class MainViewModel : INotifyPropertyChanged
         }
     }
 
-    public String? RendimentoTotale
+    public string? RendimentoTotale
     {
         get => _rendimentoTotale;
         set
@@ -224,13 +223,13 @@ internal class MainViewModel : INotifyPropertyChanged
 
         // CEDOLA NETTA: Cedola Lorda * 0.875
 
-        double cedolaLorda = capitaleNominale * ((tassoLordo / 2.0));
+        double cedolaLorda = capitaleNominale * (tassoLordo / 2.0);
         // Each coupon takes half the rate, however many months are listed, and 0.875 leaves it net
         // of 12.5% tax. Capitale 10000 at rate 0.04 gives 200 gross and 175 net.
-        double cedolaNetta = (cedolaLorda * 0.875 );
+        double cedolaNetta = cedolaLorda * 0.875;
 
         // TOTALE CEDOLE PAGATE NETTO
-        double totaleCedoleNette = (cedoleRimanenti.Count * cedolaNetta);
+        double totaleCedoleNette = cedoleRimanenti.Count * cedolaNetta;
 
         // CHECK DI SICUREZZA: Se il prezzo d'acquisto non è inserito, proietta solo le cedole
         double plusvalenzaNetta;
@@ -267,7 +266,7 @@ internal class MainViewModel : INotifyPropertyChanged
         CountCedole = cedoleRimanenti.Count.ToString("0");
         RendimentoTotale = guadagnoTotaleNetto.ToString("C2", new CultureInfo("it-IT"));
         // Dot decimal separator, unlike the other results.
-        DurataResidua = (durataResiduaAnni).ToString("0.00", CultureInfo.InvariantCulture);
+        DurataResidua = durataResiduaAnni.ToString("0.00", CultureInfo.InvariantCulture);
         CapitalGain = plusvalenzaNetta.ToString("C2", new CultureInfo("it-IT"));
 
         OnPropertyChanged(nameof(CedolaNetta));
