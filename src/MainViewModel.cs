@@ -161,7 +161,7 @@ internal class MainViewModel : INotifyPropertyChanged
     /// </summary>
     private void CalcolaRendimento()
     {
-        // --- 1. Configurazione iniziale e Data di Oggi ---
+        // Data di oggi
         DateTime oggi = DateTime.Today;
 
         // Parsa la data di scadenza
@@ -191,7 +191,7 @@ internal class MainViewModel : INotifyPropertyChanged
             .OrderBy(m => m)
             .ToList();
 
-        // --- 2. Logica di Pagamento Cedole ---
+        // Cedole ancora da pagare
         var cedoleRimanenti = new List<DateTime>();
 
         // Riempi le cedole per anno, ma solo sui mesi validi
